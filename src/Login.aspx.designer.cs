@@ -1,0 +1,30 @@
+namespace TORNEBEX {
+    
+    
+    public partial class Login {
+        /// <summary>
+        /// form1 control.
+        /// </summary>
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        /// <summary>
+        /// nameUser control.
+        /// </summary>
+        protected global::System.Web.UI.WebControls.TextBox nameUser;
+        /// <summary>
+        /// wordPass control.
+        /// </summary>
+        protected global::System.Web.UI.WebControls.TextBox wordPass;
+        /// <summary>
+        /// CheckCode control.
+        /// </summary>
+        protected global::System.Web.UI.WebControls.TextBox CheckCode;
+        /// <summary>
+        /// btnIn control.
+        /// </summary>
+        protected global::System.Web.UI.WebControls.Button btnIn;
+        /// <summary>
+        /// FailureText control.
+        /// </summary>
+        protected global::System.Web.UI.WebControls.Label FailureText;
+    }
+}
