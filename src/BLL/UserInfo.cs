@@ -9,7 +9,7 @@ namespace TORNEBEX.BLL
 {
     public class UserInfo:System.Web.UI.Page
     {
-        DBHelper.MySql sqlHelper = new DBHelper.MySql(Base.Glo.dbo_ConnectionString) {LogSource="" };
+        DBHelper.MySql sqlHelper = new DBHelper.MySql(Glo.dbo_ConnectionString) {LogSource="" };
         bool mValidate = false;
 
         public UserInfo()

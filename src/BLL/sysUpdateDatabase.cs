@@ -9,7 +9,7 @@ namespace TORNEBEX.BLL
 {
     public class sysUpdateDatabase:System.Web.UI.Page
     {
-        sqlHelper sqlHelper = new sqlHelper(Base.Glo.dbo_ConnectionString);
+        sqlHelper sqlHelper = new sqlHelper(Glo.dbo_ConnectionString);
 
         /// <summary>
         /// 根据功能关联的字段定义，自动创建数据表

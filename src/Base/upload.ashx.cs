@@ -67,7 +67,7 @@ namespace TORNEBEX.Base
                     string savePath;
                     if (ext == "JPG" || ext == "BMP" || ext == "GIF" || ext == "PNG")
                     {
-                        folder = HttpContext.Current.Server.MapPath(folder);
+                        folder = HttpContext.Current.Server.MapPath(folder.Replace('\\', '/'));
                         savePath = string.Format("{0}\\{1}", folder, fullName);
                         if (!Directory.Exists(folder))
                             Directory.CreateDirectory(folder);

@@ -49,7 +49,7 @@ namespace TORNEBEX.SysLog
                         break;
                 }
             }catch(Exception ex){
-                Log.WriteEventLog("OperationLogHandler", ex.Message);
+                BLL.Log.WriteEventLog("OperationLogHandler", ex.Message);
             }
             context.Response.ContentType = "application/json";
             context.Response.Write(returnStr);

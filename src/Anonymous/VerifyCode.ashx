@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="VerifyCode.ashx.cs" Class="TORNEBEX.Anonymous.VerifyCode" %>

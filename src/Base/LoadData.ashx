@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="LoadData.ashx.cs" Class="TORNEBEX.Base.LoadData" %>

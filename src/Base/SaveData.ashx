@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="SaveData.ashx.cs" Class="TORNEBEX.Base.SaveData" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="upload.ashx.cs" Class="TORNEBEX.Base.upload" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="OperationLogHandler.ashx.cs" Class="TORNEBEX.SysLog.OperationLogHandler" %>

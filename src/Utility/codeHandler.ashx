@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="codeHandler.ashx.cs" Class="TORNEBEX.Utility.codeHandler" %>
