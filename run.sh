@@ -20,19 +20,19 @@ db_start() {
   sql -e "CREATE USER IF NOT EXISTS 'tornebex'@'127.0.0.1' IDENTIFIED BY 'tornebex'; GRANT ALL ON *.* TO 'tornebex'@'127.0.0.1';"
 }
 
-# db_load NAME: creates database NAME from db/schema.sql and db/seed.sql (with "fresh", drops it first).
+# db_load NAME [FILE]: creates database NAME from db/schema.sql, db/seed.sql and FILE where it is missing.
 db_load() {
-  [ "${2:-}" = fresh ] && sql -e "DROP DATABASE IF EXISTS $1"
   if [ -z "$(sql -N -e "SHOW DATABASES LIKE '$1'")" ]; then
     sql -e "CREATE DATABASE $1 CHARACTER SET utf8mb4"
-    cat db/schema.sql db/seed.sql | sql "$1"
+    cat db/schema.sql db/seed.sql ${2:-} | sql "$1"
   fi
 }
 
 case "${1:-}" in
   test)
     db_start
-    db_load tornebex_test fresh
+    sql -e "DROP DATABASE IF EXISTS tornebex_test"
+    db_load tornebex_test tests/data.sql
     dotnet test tests/TORNEBEX.Tests.csproj
     ;;
   start)
