@@ -47,6 +47,15 @@ namespace TORNEBEX.Tests
         }
 
         [Fact]
+        public void CaptchaImageSetsTheSessionCode()
+        {
+            Site.Call call = Site.Open("Anonymous/VerifyCode.ashx", "", "");
+            new Anonymous.VerifyCode().ProcessRequest(call.Context);
+            Assert.Equal("image/png", call.Context.Response.ContentType);
+            Assert.Matches("^[2-9A-Za-z]{4}$", (string)call.Context.Session["ValidateCode"]);
+        }
+
+        [Fact]
         public void ReturnUrlMustBeLocal()
         {
             foreach (string url in new[] { "//evil.example/x", "http://evil.example/", "/\\evil", "" })
