@@ -9,12 +9,14 @@ sock="$data/mysql.sock"
 export MONO_IOMAP=all
 sql() { mariadb --socket="$sock" -uroot "$@"; }
 
+started=""
 db_start() {
   mkdir -p "$data"
   if ! mariadb-admin --socket="$sock" -uroot ping >/dev/null 2>&1; then
+    started=yes
     [ -d "$data/mysql" ] || mariadb-install-db --user=root --datadir="$data/mysql" --auth-root-authentication-method=socket >/dev/null
     mariadbd --user=root --datadir="$data/mysql" --socket="$sock" --bind-address=127.0.0.1 --port=3307 \
-      --lower-case-table-names=1 --character-set-server=utf8mb4 --pid-file="$data/mysql.pid" --log-error="$data/mysql.log" &
+      --lower-case-table-names=1 --character-set-server=utf8mb4 --pid-file="$data/mysql.pid" --log-error="$data/mysql.log" > /dev/null 2>&1 &
     for _ in $(seq 60); do mariadb-admin --socket="$sock" -uroot ping >/dev/null 2>&1 && break; sleep 1; done
   fi
   sql -e "CREATE USER IF NOT EXISTS 'tornebex'@'127.0.0.1' IDENTIFIED BY 'tornebex'; GRANT ALL ON *.* TO 'tornebex'@'127.0.0.1';"
@@ -31,6 +33,8 @@ db_load() {
 case "${1:-}" in
   test)
     db_start
+    # A MariaDB that this run started stops with it.
+    [ -z "$started" ] || trap 'mariadb-admin --socket="$sock" -uroot shutdown' EXIT
     sql -e "DROP DATABASE IF EXISTS tornebex_test"
     db_load tornebex_test tests/data.sql
     dotnet test tests/TORNEBEX.Tests.csproj
