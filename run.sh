@@ -37,7 +37,7 @@ case "${1:-}" in
     [ -z "$started" ] || trap 'mariadb-admin --socket="$sock" -uroot shutdown' EXIT
     sql -e "DROP DATABASE IF EXISTS tornebex_test"
     db_load tornebex_test tests/data.sql
-    dotnet test tests/TORNEBEX.Tests.csproj
+    dotnet test tests/TORNEBEX.Tests.csproj "${@:2}"
     ;;
   start)
     db_start

@@ -30,15 +30,17 @@ namespace TORNEBEX.Tests
         [Fact]
         public void GridPageShowsTitleToolbarAndColumns()
         {
+            Site.Call call = Site.Open("Base/WebDataGridBase.aspx", "FunId=900010&CollectId=user_Main", "1");
             WebDataGridBase page = new WebDataGridBase();
-            page.ProcessRequest(Site.Open("Base/WebDataGridBase.aspx", "FunId=900010&CollectId=user_Main", "1").Context);
+            page.ProcessRequest(call.Context);
             Assert.Equal("用户管理", Site.Member(page, "PageTitle"));
             Assert.Equal("user_Main", Site.Member(page, "DataGridTable"));
             Assert.Contains("{id: 'btnIniPwd',text: '密码初始化',iconCls: 'icon-reload',handler: inipwd}", (string)Site.Member(page, "DataGridToolBar"));
             Assert.StartsWith("[[{field:'id',title:'id',hidden:true},{field:'UserId',title:'登录名',width:100}", (string)Site.Member(page, "DataGridColumns"));
 
+            call = Site.Open("Base/WebDataGridBase.aspx", "", "1");
             page = new WebDataGridBase();
-            page.ProcessRequest(Site.Open("Base/WebDataGridBase.aspx", "", "1").Context);
+            page.ProcessRequest(call.Context);
             Assert.Equal("建筑基本信息", Site.Member(page, "PageTitle"));
             Assert.Equal("T_BD_BuildBaseInfo", Site.Member(page, "DataGridTable"));
             Assert.Contains("handler: moveDown", (string)Site.Member(page, "DataGridToolBar"));
@@ -76,8 +78,8 @@ namespace TORNEBEX.Tests
         [Fact]
         public void PageDataOrderMustNameAColumn()
         {
-            sysTable table = new sysTable();
             Site.Open("Base/LoadData.ashx", "", "1");
+            sysTable table = new sysTable();
             int total;
             Assert.Null(table.PageData("T_BD_BuildBaseInfo", "", "F_Nothing", 0, 10, out total));
             Assert.Null(table.PageData("T_BD_BuildBaseInfo", "", "F_Floors; drop table user_Main", 0, 10, out total));

@@ -68,8 +68,9 @@ namespace TORNEBEX.Tests
         [Fact]
         public void MainPageShowsTheRolesMenu()
         {
+            Site.Call call = Site.Open("Default.aspx", "", "1");
             Default page = new Default();
-            page.ProcessRequest(Site.Open("Default.aspx", "", "1").Context);
+            page.ProcessRequest(call.Context);
             Assert.Equal("管理员", Site.Member(page, "UserName"));
             Assert.Equal("TORNEBEX 后台管理系统", Site.Member(page, "top"));
             JArray menus = JArray.Parse((string)Site.Member(page, "strMenus"));

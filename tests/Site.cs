@@ -35,10 +35,9 @@ namespace TORNEBEX.Tests
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             // Mono's System.Web puts its own configuration in place when it starts; the pages read
             // this test's App.config, as they read Web.config under the site.
-            FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            object appConfig = system.GetValue(null);
-            new HttpContext(new SimpleWorkerRequest("", "", TextWriter.Null));
-            system.SetValue(null, appConfig);
+            new System.Web.UI.Page().ProcessRequest(new HttpContext(new SimpleWorkerRequest("", "", TextWriter.Null)));
+            typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null,
+                Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
         }
 
         private class Request : SimpleWorkerRequest
