@@ -46,6 +46,9 @@ INSERT INTO sys_Item (CollectId, FieldName, Description, FieldType, FieldLen, Fi
 ('T_Org', 'F_OrgName', '机构名称', 'VARCHAR', 100, 0, '', 0, 1, 1, 0, 1),
 ('T_Org', 'F_OrgCode', '机构编码', 'VARCHAR', 20, 0, '', 0, 0, 1, 0, 2);
 
+-- admin's own grid settings (order, visibility), one row for each field.
+INSERT INTO user_Item (parentId, CollectId, FieldName, OrderSame, DataGridVisible) SELECT 1, CollectId, FieldName, OrderSame, DataGridVisible FROM sys_Item;
+
 INSERT INTO sys_CodeItem (CodeId, Code, pCode, Description, SearchCode, OrderSame) VALUES
 ('JZLX', '01', '', '公共建筑', 'GGJZ', 1),
 ('JZLX', '0101', '01', '办公建筑', 'BGJZ', 2),

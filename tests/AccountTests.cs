@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.IO;
 using System.Text;
 using MySql.Data.MySqlClient;
@@ -37,24 +38,45 @@ namespace TORNEBEX.Tests
             Assert.True(new UserInfo("admin", "123456").sys_Validate);
         }
 
-        [Fact]
-        public void OperationLogPageChecksItsRight()
+        private static string OpenLogPage(string uid)
         {
-            Site.Call call = Site.Open("SysLog/OperationLog.aspx", "", "1");
+            Site.Call call = Site.Open("SysLog/OperationLog.aspx", "", uid);
             new OperationLog().ProcessRequest(call.Context);
-            Assert.Null(call.Context.Response.RedirectLocation);
-
-            call = Site.Open("SysLog/OperationLog.aspx", "", Site.Guest);
-            new OperationLog().ProcessRequest(call.Context);
-            Assert.Equal("/NoAccess.html", call.Context.Response.RedirectLocation);
+            return call.Context.Response.RedirectLocation;
         }
 
         [Fact]
-        public void LogListAnswersByRight()
+        public void OperationLogPageChecksItsRightAndIsLogged()
         {
-            JObject list = JObject.Parse(Site.Run(new OperationLogHandler(), "SysLog/OperationLogHandler.ashx", "func=loglist&funcid=9006&uid=1&start=2026-01-01&end=2026-12-31"));
-            Assert.False((bool)list["success"]);
-            Assert.Contains("SQL syntax", (string)list["info"]);
+            const string explain = "SELECT `explain` FROM sys_Log WHERE uid=@u AND funid='900600' ORDER BY id DESC LIMIT 1";
+            Assert.Null(OpenLogPage("1"));
+            Assert.Equal("【操作日志】打开", Site.Sql(explain, new MySqlParameter("u", 1)));
+            Assert.Equal("/NoAccess.html", OpenLogPage(Site.Guest));
+            Assert.Equal("【操作日志】【操作日志】无权限", Site.Sql(explain, new MySqlParameter("u", 2)));
+        }
+
+        private static JObject LogList(string query, string uid = "1")
+        {
+            return JObject.Parse(Site.Run(new OperationLogHandler(), "SysLog/OperationLogHandler.ashx", "func=loglist&" + query, uid));
+        }
+
+        [Fact]
+        public void LogListFiltersByFunctionUserAndDate()
+        {
+            OpenLogPage("1");
+            OpenLogPage(Site.Guest);
+            string today = System.DateTime.Today.ToString("yyyy-MM-dd");
+            JObject list = LogList("funcid=9006&uid=1&start=" + today + "&end=" + today);
+            Assert.True((bool)list["success"]);
+            Assert.Equal(Site.Sql("SELECT COUNT(*) FROM sys_Log WHERE uid=1 AND funid LIKE '9006%'"), list["data"].Count().ToString());
+            JToken row = list["data"].First;
+            Assert.Equal("900600|操作日志|管理员", row["funcid"] + "|" + row["FunName"] + "|" + row["UserName"]);
+            Assert.StartsWith(today + " ", (string)row["ctime"]);
+            Assert.Equal(Site.Sql("SELECT COUNT(*) FROM sys_Log"), LogList("funcid=&uid=&start=&end=")["data"].Count().ToString());
+            Assert.Empty(LogList("funcid=010&uid=&start=&end=")["data"]);
+            Assert.Empty(LogList("funcid=&uid=&start=" + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + "&end=")["data"]);
+            Assert.Empty(LogList("funcid=&uid=&start=&end=" + System.DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"))["data"]);
+
             Assert.Equal("{\"success\":false,\"info\":\"【操作日志】无权限\"}", Site.Run(new OperationLogHandler(), "SysLog/OperationLogHandler.ashx", "func=loglist&funcid=&uid=&start=&end=", Site.Guest));
             Assert.Equal("{\"success\":false,\"info\":\"未知错误\"}", Site.Run(new OperationLogHandler(), "SysLog/OperationLogHandler.ashx", "func=other"));
         }
@@ -91,22 +113,21 @@ namespace TORNEBEX.Tests
         }
 
         [Fact]
-        public void ThemeQueriesAreSqlServers()
-        {
-            // The given theme SQL names Id in both tables and uses isnull(a,b): MariaDB refuses both.
-            Assert.Equal("", Site.Run(new LoadData(), "Base/LoadData.ashx", "type=theme"));
-            MySqlException e = Assert.Throws<MySqlException>(() => Site.Run(new LoadData(), "Base/LoadData.ashx", "type=themelist"));
-            Assert.Contains("isnull", e.Message);
-        }
-
-        [Fact]
-        public void CreateTableDdlIsSqlServers()
+        public void CreateTableFromFieldDefinitions()
         {
             Site.Open("Default.aspx", "", "1");
-            Site.Sql("INSERT INTO sys_Collect (CollectId, Description, MainTable, CollectType) VALUES ('T_New', '新表', 1, 'table')");
-            Site.Sql("INSERT INTO sys_Item (CollectId, FieldName, Description, FieldType, FieldLen, OrderSame) VALUES ('T_New', 'F_Name', '名称', 'VARCHAR', 50, 1)");
-            Assert.False(new sysUpdateDatabase().CreateTable("T_New"));
-            Assert.Equal("", Site.Sql("SHOW TABLES LIKE 't_new'"));
+            Site.Sql("INSERT INTO sys_Collect (CollectId, Description, MainTable, CollectType) VALUES ('T_New', '新表', 1, 'table'), ('T_New_Detail', '明细', 0, 'table')");
+            Site.Sql("INSERT INTO sys_Item (CollectId, FieldName, Description, FieldType, FieldLen, FieldDec, OrderSame) VALUES " +
+                "('T_New', 'F_Name', '名称', 'VARCHAR', 50, 0, 1), ('T_New', 'F_Count', '数量', 'INT', 4, 0, 2), ('T_New', 'F_Price', '单价', 'NUMERIC', 12, 2, 3), " +
+                "('T_New', 'F_Day', '日期', 'DATETIME', 0, 0, 4), ('T_New', 'F_Note', '说明', 'TEXT', 0, 0, 5), ('T_New', 'F_Photo', '照片', 'IMAGE', 0, 0, 6), " +
+                "('T_New_Detail', 'F_Item', '项目', 'VARCHAR', 20, 0, 1)");
+            const string columns = "SELECT GROUP_CONCAT(CONCAT(COLUMN_NAME, ' ', COLUMN_TYPE, IF(EXTRA = '', '', CONCAT(' ', EXTRA))) ORDER BY ORDINAL_POSITION) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @t";
+            Assert.True(new sysUpdateDatabase().CreateTable("T_New"));
+            Assert.Equal("Id int(11) auto_increment,OrderId int(11),F_Name varchar(50),F_Count int(11),F_Price decimal(12,2),F_Day datetime,F_Note longtext,F_Photo longblob",
+                Site.Sql(columns, new MySqlParameter("t", "t_new")));
+            Assert.Equal("PRIMARY", Site.Sql("SELECT INDEX_NAME FROM information_schema.STATISTICS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 't_new' AND COLUMN_NAME = 'Id'"));
+            Assert.True(new sysUpdateDatabase().CreateTable("T_New_Detail"));
+            Assert.Equal("Id int(11) auto_increment,parentId int(11),OrderId int(11),Status varchar(10),F_Item varchar(20)", Site.Sql(columns, new MySqlParameter("t", "t_new_detail")));
             Assert.False(new sysUpdateDatabase().CreateTable("No_Collect"));
         }
     }

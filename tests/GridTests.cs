@@ -192,10 +192,18 @@ namespace TORNEBEX.Tests
         }
 
         [Fact]
-        public void DisplayAnswersWhetherItRan()
+        public void DisplayIsStoredForTheUser()
         {
-            Assert.Equal("true", Save("type=datagrid_display&collectid=T_BD_BuildBaseInfo&fieldname=F_Area&state=hide"));
-            Assert.Equal("false", Save("type=datagrid_display&collectid=T_BD_BuildBaseInfo&fieldname=F_Area"));
+            const string stored = "SELECT DataGridVisible FROM user_Item WHERE parentId=1 AND CollectId='T_BD_BuildBaseInfo' AND FieldName='F_Floors'";
+            const string column = "{field:'F_Floors',title:'楼层数',width:100,editor:{type:'numberbox',options:{precision:0}} ";
+            Assert.Equal("true", Save("type=datagrid_display&collectid=T_BD_BuildBaseInfo&fieldname=F_Floors&state=hide"));
+            Assert.Equal("False", Site.Sql(stored));
+            Assert.Contains(column + ",hidden:true}", Load("type=pageoptions&funcid=010010"));
+            Assert.Contains(column + "}", Load("type=pageoptions&funcid=010010", Site.Guest));
+            Assert.Equal("true", Save("type=datagrid_display&collectid=T_BD_BuildBaseInfo&fieldname=F_Floors&state=show"));
+            Assert.Equal("True", Site.Sql(stored));
+            Assert.Contains(column + "}", Load("type=pageoptions&funcid=010010"));
+            Assert.Equal("false", Save("type=datagrid_display&collectid=T_BD_BuildBaseInfo&fieldname=F_Floors"));
         }
 
         [Fact]

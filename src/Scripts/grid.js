@@ -107,6 +107,8 @@ function gridForm(editType, id) {
         dlg.hidden = false;
         var form = dlg.firstChild;
         Array.prototype.forEach.call(form.elements, function (e) {
+            // EasyUI's required:true: the browser keeps the form from being posted while it is empty.
+            e.required = /required:true/.test(e.getAttribute('data-options'));
             if (e.tagName === 'SELECT') gridFillSelect(e, data[e.name]);
             else if (e.name && data[e.name] !== undefined) e.value = data[e.name];
         });
