@@ -29,12 +29,12 @@ namespace TORNEBEX
             try
             {
                 // The identity name holds a numeric user id; a non-numeric name or a failed lookup
-                // falls to the redirect.
+                // goes back to the login page.
                 user = new UserInfo(int.Parse(User.Identity.Name));
             }
             catch
             {
-                Response.Redirect("Default.aspx");
+                Response.Redirect("Login.aspx");
             }
         }
     }

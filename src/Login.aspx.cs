@@ -22,7 +22,7 @@ namespace TORNEBEX
         {
             foreach (string k in Request.QueryString.AllKeys)
             {
-                GetPara.Add(k, Request.QueryString[k]);
+                if (k != null) GetPara.Add(k, Request.QueryString[k]);
             }
             // Anyone who reaches the login page is signed out first, so a login always starts
             // without a prior cookie.
@@ -88,6 +88,11 @@ namespace TORNEBEX
             catch
             {
                 FailureText.Text = "页面错误！";
+            }
+            finally
+            {
+                // A captcha answers one try only; the next needs a new image.
+                Session.Remove("ValidateCode");
             }
         }
 

@@ -118,7 +118,7 @@ namespace TORNEBEX
             {
                 StringBuilder strJson = new StringBuilder();
                 strJson.Append("{");
-                strJson.Append(string.Format("\"id\":\"{0}\",\"text\":\"{1}\"",id,text));
+                strJson.Append(string.Format("\"id\":{0},\"text\":{1}", Newtonsoft.Json.JsonConvert.ToString(id), Newtonsoft.Json.JsonConvert.ToString(text)));
                 // A closed node with no children is left without a state, so the tree does not
                 // show it as expandable.
                 if (state == NodeState.closed && children != null) strJson.Append(",\"state\":\"closed\"");
@@ -185,7 +185,7 @@ namespace TORNEBEX
                     _options = Required ? "required:true" : "";
                     // A code list takes priority over FieldType and becomes a combotree loaded
                     // from LoadData.ashx.
-                    if (CodeId != "")
+                    if (!string.IsNullOrEmpty(CodeId))
                     {
                         _type = "select";
                         _class = "easyui-combotree";

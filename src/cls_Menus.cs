@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using Newtonsoft.Json;
 
 namespace TORNEBEX
 {
@@ -58,14 +59,13 @@ namespace TORNEBEX
                 }
                 strJson.Append("]");
                 StringBuilder sb = new StringBuilder();
-                // Values are inserted without escaping, so quotes or backslashes in them break the
-                // JSON.
-                sb.AppendFormat("{{\"id\":\"{0}\"", id);
-                sb.AppendFormat(",\"title\":\"{0}\"", title);
-                sb.AppendFormat(",\"path\":\"{0}\"", path);
+                // Values are written as JSON strings, so quotes or backslashes in them are escaped.
+                sb.AppendFormat("{{\"id\":{0}", JsonConvert.ToString(id));
+                sb.AppendFormat(",\"title\":{0}", JsonConvert.ToString(title));
+                sb.AppendFormat(",\"path\":{0}", JsonConvert.ToString(path));
                 // level is written as a quoted string, for example "level":"2", not as a number.
                 sb.AppendFormat(",\"level\":\"{0}\"", level);
-                sb.AppendFormat(",\"icon\":\"{0}\"", icon);
+                sb.AppendFormat(",\"icon\":{0}", JsonConvert.ToString(icon));
                 sb.AppendFormat(",\"children\":{0}}}",strJson.ToString());
                 return sb.ToString();
             }

@@ -29,6 +29,7 @@ namespace TORNEBEX.Tests
             Assert.Equal("{\"success\":false,\"info\":\"密码与确认密码不一致！\"}", ChangePassword("1", "admin", "oldpwd=123456&pwd=a1&rpwd=a2&textValidateCode=abcd"));
             Assert.Equal(failed, ChangePassword("1", "admin", "oldpwd=123456&pwd=a1&rpwd=a1&textValidateCode=abce"));
             Assert.Equal(failed, ChangePassword("1", "admin", "oldpwd=654321&pwd=a1&rpwd=a1&textValidateCode=abcd"));
+            Assert.Null(System.Web.HttpContext.Current.Session["ValidateCode"]);
             Assert.Equal("非法调用，不允许提交", ChangePassword(Site.Guest, "guest", "oldpwd=123456&pwd=a1&rpwd=a1&textValidateCode=abcd"));
             Assert.True(new UserInfo("admin", "123456").sys_Validate);
 
@@ -104,12 +105,27 @@ namespace TORNEBEX.Tests
             string answer = Upload("photo.png", png.ToArray());
             string file = Site.Sql("SELECT F_PhotoFile FROM T_Expert_Main WHERE Id=1");
             Assert.StartsWith("\\UploadFiles\\1_", file);
-            Assert.Equal("{success:true,file:\"" + file + "\"}", answer);
+            Assert.Equal("{success:true,file:\"" + file.Replace("\\", "\\\\") + "\"}", answer);
             Assert.Equal(png.ToArray(), File.ReadAllBytes(Site.Dir + file.Replace('\\', '/')));
 
             Assert.Equal("{success:false,err:\"照片，支持格式：|jpg|gif|bmp|png\"}", Upload("notes.txt", Encoding.UTF8.GetBytes("text")));
             Assert.Equal("{success:false,err:\"照片，文件大小不能超过100K\"}", Upload("big.jpg", new byte[102400]));
             Assert.Equal(file, Site.Sql("SELECT F_PhotoFile FROM T_Expert_Main WHERE Id=1"));
+
+            // A photo is compressed to JPEG under the size limit, read from its start; one that cannot get under it fails.
+            MemoryStream noise = new MemoryStream();
+            System.Random random = new System.Random(1);
+            using (Bitmap image = new Bitmap(200, 200))
+            {
+                for (int x = 0; x < 200; x++)
+                    for (int y = 0; y < 200; y++)
+                        image.SetPixel(x, y, Color.FromArgb(random.Next(256), random.Next(256), random.Next(256)));
+                image.Save(noise, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            Stream jpeg;
+            Assert.True(FileHelper.CompressImage(noise, out jpeg));
+            Assert.Equal(new[] { 0xFF, 0xD8 }, new[] { jpeg.ReadByte(), jpeg.ReadByte() });
+            Assert.False(FileHelper.CompressImage(noise, out jpeg, 90, 1));
         }
 
         [Fact]

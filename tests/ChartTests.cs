@@ -23,6 +23,18 @@ namespace TORNEBEX.Tests
             Assert.Equal("电", (string)json["series"][0]["name"]);
             Assert.Equal("bar", (string)json["series"][0]["type"]);
             Assert.Equal(12, (int)json["series"][0]["data"][0]["value"]);
+
+            // Numbers are written with a point whatever the culture.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(0.5, (double)JObject.Parse(new Tooltip().json)["transitionDuration"]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

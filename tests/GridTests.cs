@@ -44,6 +44,10 @@ namespace TORNEBEX.Tests
             Assert.Equal("建筑基本信息", Site.Member(page, "PageTitle"));
             Assert.Equal("T_BD_BuildBaseInfo", Site.Member(page, "DataGridTable"));
             Assert.Contains("handler: moveDown", (string)Site.Member(page, "DataGridToolBar"));
+
+            sysTable table = new sysTable();
+            Assert.Equal("建筑基本信息", table.GetCollectDescription("T_BD_BuildBaseInfo"));
+            Assert.Equal(new[] { "F_BuildName", "F_BuildType", "F_Floors", "F_Area" }, table.TableALLColumns("T_BD_BuildBaseInfo").Rows.Cast<System.Data.DataRow>().Select(r => (string)r["FieldName"]));
         }
 
         [Fact]
@@ -53,6 +57,7 @@ namespace TORNEBEX.Tests
             Assert.StartsWith("{'toolbar':[{id: 'btnAppend',text: '新增',iconCls: 'icon-add',handler: append}", options);
             Assert.Contains("'columns':[[{field:'id',title:'id',hidden:true},{field:'F_BuildName',title:'建筑名称'", options);
             Assert.EndsWith("'gridtype':10,'rightNum':15}", options);
+            Assert.StartsWith("{'toolbar':[{id: 'btnAppend',text: '新增',iconCls: 'icon-add',handler: append}],'columns'", Load("type=pageoptions&funcid=010010", Site.Guest));
             Assert.EndsWith("'gridtype':10,'rightNum':1}", Load("type=pageoptions&funcid=010010", Site.Guest));
             Assert.Equal("location.href = '/NoAccess.html'", Load("type=pageoptions&funcid=900010", Site.Guest));
         }
@@ -69,8 +74,12 @@ namespace TORNEBEX.Tests
             JArray byFloors = (JArray)JObject.Parse(Load("type=pagedata&funcid=010010&pid=&order=F_Floors%20desc&pageNumber=0&pageSize=10"))["data"];
             Assert.Equal(Site.Sql("SELECT MAX(F_Floors) FROM T_BD_BuildBaseInfo"), (string)byFloors[0]["F_Floors"]);
 
-            JArray table = JArray.Parse(Load("type=data&table=T_BD_BuildBaseInfo"));
+            JArray table = JArray.Parse(Load("type=data&table=T_BD_BuildBaseInfo&funcid=010010", Site.Guest));
             Assert.Equal("0101", (string)table.Single(r => (string)r["F_BuildName"] == "综合办公楼")["F_BuildType"]);
+            Assert.Equal("{\"success\":false}", Load("type=data&table=user_Main&funcid=010010", Site.Guest));
+            Assert.Equal("{\"success\":false}", Load("type=data&table=user_Main&funcid=900010", Site.Guest));
+            Assert.Equal("{\"success\":false}", Load("type=data&table=T_BD_BuildBaseInfo"));
+            Assert.Equal(Site.Sql("SELECT COUNT(*) FROM T_BD_BuildBaseInfo WHERE F_Floors>5"), new sysTable().TableData("1", "T_BD_BuildBaseInfo", "a.F_Floors>5").Rows.Count.ToString());
 
             Assert.Equal("location.href = '/Warning.html'", Load("type=pagedata&funcid=900010&pid=&order=&pageNumber=0&pageSize=10", Site.Guest));
         }
@@ -228,6 +237,15 @@ namespace TORNEBEX.Tests
             Assert.Equal(new[] { "010", "900" }, functions.Select(f => (string)f["id"]));
             Assert.Equal("900010070", (string)functions[1]["children"][0]["children"].Last["id"]);
             Assert.Equal(Load("type=getcode&codeid=JZLX"), Site.Run(new Utility.codeHandler(), "Utility/codeHandler.ashx", "codeid=JZLX&codenone=false"));
+        }
+
+        [Fact]
+        public void ThemeAndThemeList()
+        {
+            Assert.Equal("themes/default/easyui.css", Load("type=theme"));
+            Assert.Equal("themes/gray/easyui.css", Load("type=theme", Site.Guest));
+            JArray themes = JArray.Parse(Load("type=themelist"));
+            Assert.Equal("default|true,gray|", string.Join(",", themes.Select(t => t["Theme"] + "|" + t["selected"])));
         }
 
         [Fact]

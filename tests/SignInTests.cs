@@ -39,6 +39,8 @@ namespace TORNEBEX.Tests
 
             Assert.Equal("验证码输入错误！", Failure(LoginPage("", "admin", "123456", "ABCD", "WXYZ")));
             Assert.Equal("用户名或密码错误！", Failure(LoginPage("", "admin", "bad", "abcd", "ABCD")));
+            // One captcha answers one try: the next password needs a new image.
+            Assert.Null(System.Web.HttpContext.Current.Session["ValidateCode"]);
             Assert.Equal("页面错误！", Failure(LoginPage("", "admin", "123456", "ABCD", null)));
 
             LoginPage("ReturnUrl=Base/WebDataGridBase.aspx", "admin", "123456", "abcd", "ABCD");
@@ -66,6 +68,16 @@ namespace TORNEBEX.Tests
         }
 
         [Fact]
+        public void HexAndShortDates()
+        {
+            Assert.Equal("0a,41", BLL.Common.ToHex("\nA", "utf-8", true));
+            Assert.Equal("\nA", BLL.Common.UnHex(BLL.Common.ToHex("\nA", "utf-8", false), "utf-8"));
+            string year = (System.DateTime.Today.Year % 100).ToString("00");
+            Assert.Equal(System.DateTime.Today.Year + "-05-01", BLL.Common.FormatSDate(year + ".5"));
+            Assert.Equal("1999-12-01", BLL.Common.FormatSDate("99.12"));
+        }
+
+        [Fact]
         public void MainPageShowsTheRolesMenu()
         {
             Site.Call call = Site.Open("Default.aspx", "", "1");
@@ -78,6 +90,17 @@ namespace TORNEBEX.Tests
             JToken grid = menus[0]["children"][0];
             Assert.Equal("Base/WebDataGridBase.aspx?FunId=010010&CollectId=T_BD_BuildBaseInfo", (string)grid["path"]);
             Assert.Contains(menus[1]["children"], c => (string)c["id"] == "900600");
+            Assert.Equal("a\"b\\c", (string)JObject.Parse(new cls_Menus("1", "a\"b\\c", "", 1, "").json)["title"]);
+
+            // A signed-in user who no longer exists goes back to the login page.
+            call = Site.Open("Default.aspx", "", "99");
+            new Default().ProcessRequest(call.Context);
+            Assert.Equal("/Login.aspx", call.Context.Response.RedirectLocation);
+
+            sysFunction functions = new sysFunction();
+            Assert.Equal("900601", functions.getSysFunctionNewId("900"));
+            Assert.Equal("010010010001", functions.getSysFunctionNewId("010010010"));
+            Assert.Equal(new[] { "010", "900" }, functions.getFunction(1, 1).Rows.Cast<System.Data.DataRow>().Select(r => (string)r["FunId"]));
 
             // A role holding only the building grid sees only that module and form.
             Assert.Equal("[{\"id\":\"010\",\"title\":\"基础数据\",\"path\":\"\",\"level\":\"1\",\"icon\":\"icon-sys\",\"children\":[{\"id\":\"010010\",\"title\":\"建筑基本信息\","

@@ -100,7 +100,7 @@ namespace TORNEBEX.BLL
                 switch (fdate.Length)
                 {
                     case 3:
-                        if (Convert.ToInt32(fdate.Substring(0, 2)) < 20)
+                        if (Convert.ToInt32(fdate.Substring(0, 2)) <= DateTime.Today.Year % 100)
                             y = "20" + fdate.Substring(0, 2);
                         else
                             y = "19" + fdate.Substring(0, 2);
@@ -108,7 +108,7 @@ namespace TORNEBEX.BLL
                         m = "0" + fdate.Substring(2, 1);
                         break;
                     case 4:
-                        if (Convert.ToInt32(fdate.Substring(0, 2)) < 20)
+                        if (Convert.ToInt32(fdate.Substring(0, 2)) <= DateTime.Today.Year % 100)
                             y = "20" + fdate.Substring(0, 2);
                         else
                             y = "19" + fdate.Substring(0, 2);
@@ -130,7 +130,7 @@ namespace TORNEBEX.BLL
                         }
                         else
                         {
-                            if (Convert.ToInt32(fdate.Substring(0, 2)) < 20)
+                            if (Convert.ToInt32(fdate.Substring(0, 2)) <= DateTime.Today.Year % 100)
                                 y = "20" + fdate.Substring(0, 2);
                             else
                                 y = "19" + fdate.Substring(0, 2);
@@ -222,7 +222,7 @@ namespace TORNEBEX.BLL
             string str = "";
             for (int i = 0; i < bytes.Length; i++)
             {
-                str += string.Format("{0:X}", bytes[i]);
+                str += string.Format("{0:X2}", bytes[i]);
                 if (fenge&&i!= bytes.Length-1)
                 {
                     str += string.Format("{0}", ",");

@@ -116,8 +116,9 @@ namespace TORNEBEX.BLL
                     if (destination.Length > 1024 * size) //大于size K
                     {
                         flag -= 10;
-                        CompressImage(source, out destination, flag, size);
+                        return flag >= 0 && CompressImage(source, out destination, flag, size);
                     }
+                    destination.Position = 0;
                 }
                 else
                 {

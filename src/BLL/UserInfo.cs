@@ -172,14 +172,14 @@ namespace TORNEBEX.BLL
         //根据用户Id获取其选择的主题
         public string GetUserTheme(int user)
         {
-            string strSql = "Select href From user_Main a inner join sys_Themes b on a.ThemeId=b.Id Where Id=@id";
+            string strSql = "Select href From user_Main a inner join sys_Themes b on a.ThemeId=b.Id Where a.Id=@id";
             MySqlParameter[] myPara = new MySqlParameter[] { new MySqlParameter("id", user) };
             return sqlHelper.GetOneVal(strSql, out strSql, myPara);
         }
         //获取用户界面偏好的皮肤列表
         public DataTable GetUserThemeList(int user)
         {
-            string strSql = "Select Theme,href,case when userid is null then null else 'true' end selected From user_Main a right join sys_Themes b on a.ThemeId=b.Id Where isnull(Id,@id)=@id order by b.OrderSame";
+            string strSql = "Select Theme,href,case when userid is null then null else 'true' end selected From user_Main a right join sys_Themes b on a.ThemeId=b.Id And a.Id=@id order by b.OrderSame";
             MySqlParameter[] myPara = new MySqlParameter[] { new MySqlParameter("id", user) };
             return sqlHelper.GetDataTable(strSql, myPara);
         }

@@ -37,7 +37,7 @@ namespace TORNEBEX.BLL
         /// <returns></returns>
         public string getSysFunctionNewId(string pId)
         {
-            string strSQL = "select right('0'+convert(varchar,convert(int,right(isnull(max(Funid),'0'),3))+1),3+'0') from sys_Function where Isnull(pId,'')=@pId";
+            string strSQL = "select right(concat('00',right(ifnull(max(Funid),'0'),3)+1),3) from sys_Function where ifnull(pId,'')=@pId";
             var parameters = new MySqlParameter[] { new MySqlParameter("pId", pId) };
 
             return pId + sqlHelper.GetOneVal(strSQL, parameters);
@@ -64,7 +64,7 @@ namespace TORNEBEX.BLL
         }
         public DataTable getFunction(int startLayer, int Count)
         {
-            string strSQL = string.Format("Select * From sys_Function Where Len(FunId)/3>={0} And Len(FunId)/3<{0}+{1} Order By pId,OrderSame", startLayer, Count);
+            string strSQL = string.Format("Select * From sys_Function Where Length(FunId)/3>={0} And Length(FunId)/3<{0}+{1} Order By pId,OrderSame", startLayer, Count);
             return sqlHelper.GetDataTable(strSQL);
         }
 
@@ -143,7 +143,7 @@ namespace TORNEBEX.BLL
             string FunItems = sqlHelper.GetOneVal(strSql,out strSql, parameters);
             var queryParameters = new List<MySqlParameter>();
 
-            string FunItemSQL = (clientType==enumClientType.ALL) ? "" : string.Format("And FunId in ({0})", AppendInParameters("funid", FunItems, queryParameters));
+            string FunItemSQL = string.Format("And FunId in ({0})", AppendInParameters("funid", FunItems, queryParameters));
             string clientTypeSQL =(clientType==enumClientType.ALL) ? "" : string.Format("And ClientType={0}",Convert.ToInt32(clientType));
             string FunTypeSQL = (FunType == "") ? "" : ("And FunType in (" + AppendInParameters("funtype", FunType, queryParameters) + ")");
             strSql = string.Format("select * from sys_Function where Enable=1 {0} {1} {2} order by pId,OrderSame",FunItemSQL, FunTypeSQL, clientTypeSQL);

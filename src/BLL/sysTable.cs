@@ -29,7 +29,7 @@ namespace TORNEBEX.BLL
             sb.Append("[");
             foreach (DataRow r in dt.Rows)
             {
-                sb.Append("{id:'" + r["CollectId"].ToString() + "',title:'" + r["Description"].ToString() + "'},");
+                sb.Append("{id:'" + r["CollectId"].ToString() + "',title:'" + System.Web.HttpUtility.JavaScriptStringEncode(r["Description"].ToString()) + "'},");
             }
             sb.Append("]");
             return sb.ToString();
@@ -43,7 +43,7 @@ namespace TORNEBEX.BLL
         {
             if (!ValidateTableName(tbName))
                 return null;
-            string strSQL = string.Format("SELECT Description FROM {0} sys_Collect WHERE CollectId=@id", tbName);
+            string strSQL = "SELECT Description FROM sys_Collect WHERE CollectId=@id";
             string errInfo;
             return sqlHelper.GetOneVal(strSQL, out errInfo, new MySqlParameter[] { new MySqlParameter("id", tbName) });
         }
@@ -92,7 +92,7 @@ namespace TORNEBEX.BLL
         {
             if (!ValidateTableName(tbName))
                 return null;
-            string strSql = string.Format("SELECT * FROM {0} sys_Item WHERE CollectId=@id ORDER BY OrderSame", tbName);
+            string strSql = "SELECT * FROM sys_Item WHERE CollectId=@id ORDER BY OrderSame";
             return sqlHelper.GetDataTable(strSql, new MySqlParameter("id", tbName));
         }
         /// <summary>
@@ -282,7 +282,7 @@ namespace TORNEBEX.BLL
             if (strWhere.Equals(""))
                 sb.Append(" Order By a.OrderId");
             else
-                sb.Append(string.Format(" Where a.parentId='{0}' Order By a.OrderId", strFrom));
+                sb.Append(string.Format(" Where {0} Order By a.OrderId", strWhere));
             string sql = sb.ToString();
             return sqlHelper.GetDataTable(sb.ToString());
         }
@@ -347,7 +347,7 @@ namespace TORNEBEX.BLL
                         if (!dictTitleCols.ContainsKey(s[0]))
                         {
                             dictTitleCols.Add(s[0], s[0]);
-                            sbFrom.Append(string.Format(" Left Join {1} On {0}.Id={1}.parentId", tableTitle, TableName));
+                            sbFrom.Append(string.Format(" Left Join {1} On {0}.Id={1}.parentId", tableTitle, s[0]));
                         }
                     }
                     sbSelect.Append(string.Format(",{0}.{1}", s[0], s[1]));
@@ -480,7 +480,7 @@ namespace TORNEBEX.BLL
                 return null;
             sbFrom.Append(TableName);
             sbSelect.Append(string.Format("{0}.Id", TableName));
-            if (titleCols == "")
+            if (titleCols != "")
             {
                 string[] arrCols = titleCols.Split(',');
                 for (int i = 0; i < arrCols.Length; i++)
@@ -695,7 +695,7 @@ namespace TORNEBEX.BLL
             switch (strCodeId.ToUpper())
             {
                 case "USER": //选择用户时
-                    strSQL = "Select Id as Code , '' as pCode , UserName as Description , '' as SearchCode , OrderId OrderSame , 1 as Visible From user_main Order by OrderId";
+                    strSQL = "Select Cast(Id as char) as Code , '' as pCode , UserName as Description , '' as SearchCode , OrderId OrderSame , 1 as Visible From user_main Order by OrderId";
                     dt = sqlHelper.GetDataTable(strSQL);
                     break;
                 case "YHJS": //角色

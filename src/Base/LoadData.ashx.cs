@@ -51,6 +51,7 @@ namespace TORNEBEX.Base
                 }
                 break;
                 case "data":
+                    if (sysUser.isFunctionPass(context.Request["funcid"]) && sysFun.getFunTable(context.Request["funcid"]) == m_PagePara_Get["table"])
                     res = jsonDataGrid(m_PagePara_Get["table"]);
                     break;
                 case "pagedata":

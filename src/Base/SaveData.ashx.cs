@@ -36,13 +36,13 @@ namespace TORNEBEX.Base
                         strR = SaveDataGrid_Display(context).ToString().ToLower();
                         break;
                     case "datagrid_sort":
-                        int funcRight = user.getFunctionRight(context.Request["funcid"]);//功能权限：读1、删2、修4、创建8
+                        int funcRight = user.getFunctionRight(context.Request["funcid"]);//功能权限：新增1、删2、修4、排序8
                         if (((funcRight >> 3) & 1) == 1
                             || (funcRight & 15).Equals(15))
                             strR = SaveDataGrid_Sort(context).ToString().ToLower();
                         break;
                     case "datagrid_remove":
-                        funcRight = user.getFunctionRight(context.Request["funcid"]);//功能权限：读1、删2、修4、创建8
+                        funcRight = user.getFunctionRight(context.Request["funcid"]);//功能权限：新增1、删2、修4、排序8
                         if (((funcRight >> 1) & 1) == 1)
                             strR = SaveDataGrid_Remove(context).ToString().ToLower();
                         break;
@@ -53,7 +53,7 @@ namespace TORNEBEX.Base
                         if (user.isFunctionPass("900100")) strR = SaveDataGrid_modipwd(context).ToString().ToLower();
                         break;
                     case "form_save":
-                        funcRight = user.getFunctionRight(context.Request["funcid"]);//功能权限：读1、删2、修4、创建8
+                        funcRight = user.getFunctionRight(context.Request["funcid"]);//功能权限：新增1、删2、修4、排序8
                         if ((context.Request["edittype"].Equals("append") && (funcRight & 1) == 1)
                             || context.Request["edittype"]=="update" && (funcRight >> 2 & 1) == 1)
                             strR = SaveFormData(context).ToString().ToLower();
@@ -160,6 +160,10 @@ namespace TORNEBEX.Base
                 catch
                 {
                     return strReturn;
+                }
+                finally
+                {
+                    context.Session.Remove("ValidateCode");
                 }
         }
 

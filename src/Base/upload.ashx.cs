@@ -39,7 +39,7 @@ namespace TORNEBEX.Base
                 context.Response.Write(rStr);
                 return;
             }
-            rStr = "{success:true,file:\"" + filefullname + "\"}";
+            rStr = "{success:true,file:\"" + HttpUtility.JavaScriptStringEncode(filefullname) + "\"}";
             context.Response.Write(rStr);
         }
 

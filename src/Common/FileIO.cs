@@ -123,8 +123,8 @@ namespace TORNEBEX.Common
 
 
             }
-            catch
-            { return false; }
+            catch (Exception ex)
+            { err = ex.Message; return false; }
 
         }
 

@@ -113,9 +113,9 @@ namespace TORNEBEX.ECharts
                 StringBuilder strJson = new StringBuilder();
                 strJson.Append("{");
                 strJson.Append(string.Format("\"show\":{0}", show.ToString().ToLower()));
-                // Text and SubText are quoted but not escaped; null gives an empty string.
-                strJson.Append(string.Format(",\"text\":\"{0}\"", Text));
-                strJson.Append(string.Format(",\"subtext\":\"{0}\"", SubText));
+                // Text and SubText are written as JSON strings; null gives an empty string.
+                strJson.Append(string.Format(",\"text\":{0}", Newtonsoft.Json.JsonConvert.ToString(Text ?? "")));
+                strJson.Append(string.Format(",\"subtext\":{0}", Newtonsoft.Json.JsonConvert.ToString(SubText ?? "")));
                 strJson.Append(string.Format(",\"x\":{0}", x));
                 strJson.Append(string.Format(",\"y\":{0}", y));
                 strJson.Append("}");

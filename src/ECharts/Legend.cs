@@ -13,6 +13,7 @@ namespace TORNEBEX.ECharts
             orient = Orient.horizontal;
             x = "";
             y = "";
+            data = "[]";
         }
 
         public string json
@@ -38,8 +39,7 @@ namespace TORNEBEX.ECharts
                     builder.Append(string.Format(",\"orient\":\"{0}\"", orient.ToString()));
 
 
-                // data is always written; if it was never set the output holds an empty value and
-                // is not valid JSON.
+                // data is always written; it starts as an empty array.
                 builder.Append(string.Format(",\"data\":{0}", data));
 
                 builder.Append("}");

@@ -335,10 +335,10 @@ namespace TORNEBEX.ECharts
 
 
                         if(type.Equals(Type.scale) && !scaleSize.Equals(2))
-                            builder.Append(string.Format(",\"scaleSize\":{0}", scaleSize.ToString()));
+                            builder.Append(string.Format(",\"scaleSize\":{0}", scaleSize.ToString(System.Globalization.CultureInfo.InvariantCulture)));
                         
                         if(type.Equals(Type.bounce) && !bounceDistance.Equals(15))
-                            builder.Append(string.Format(",\"bounceDistance\":{0}", bounceDistance.ToString()));
+                            builder.Append(string.Format(",\"bounceDistance\":{0}", bounceDistance.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 
 
                         // shadowBlur starts at 0 but is compared against 15, so 0 is always

@@ -192,7 +192,7 @@ namespace TORNEBEX.ECharts
                 // The compare value is 0.4, but the constructor sets 0.5, so a default-built
                 // tooltip always writes transitionDuration.
                 if (!this.transitionDuration.Equals(0.4))
-                    builder.Append(string.Format(",\"transitionDuration\":{0}", this.transitionDuration));
+                    builder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, ",\"transitionDuration\":{0}", this.transitionDuration));
 
                 if (this.axisPointer != null)
                     builder.Append(string.Format(",\"axisPointer\":{0}", this.axisPointer.json));

@@ -115,9 +115,8 @@ namespace TORNEBEX.SysLog
                 }
                 catch (Exception e)
                 {
-                    // The exception message is inserted without escaping, so quotes in it break
-                    // the JSON.
-                    return "{\"success\":false,\"info\":\"" + e.Message + "\"}";
+                    // The exception message is written as a JSON string, so quotes in it are escaped.
+                    return "{\"success\":false,\"info\":" + Newtonsoft.Json.JsonConvert.ToString(e.Message) + "}";
                 }
             }
         }
