@@ -15,7 +15,7 @@ namespace TORNEBEX.Tests
                 legend = new Legend { data = "[\"电\"]" },
                 xAxis = new[] { new Axis { type = Axis.Type.category, data = "[\"1月\",\"2月\"]" } },
                 yAxis = new[] { new Axis { type = Axis.Type.value } },
-                series = new[] { new SeriesItme(SeriesItme.ChartType.bar) { name = "\"电\"", data = new[] { new SeriesItme.DataItem("\"1月\"", "12") } } }
+                series = new[] { new SeriesItem(SeriesItem.ChartType.bar) { name = "\"电\"", data = new[] { new SeriesItem.DataItem("\"1月\"", "12") } } }
             };
             JObject json = JObject.Parse(o.json);
             Assert.Equal("能耗", (string)json["title"]["text"]);

@@ -40,7 +40,7 @@ namespace TORNEBEX.ECharts
         public Legend legend { get; set; }
         public Axis[] xAxis { get; set; }
         public Axis[] yAxis { get; set; }
-        public SeriesItme[] series { get; set; }
+        public SeriesItem[] series { get; set; }
         public DataZoom dataZoom { get; set; }
         /// <summary>
         /// Each section ends with a comma; the trailing comma is removed once at the end.

@@ -8,9 +8,9 @@ namespace TORNEBEX.ECharts
     /// One data series; json writes only values that differ from the constructor's defaults, plus
     /// type and data.
     /// </summary>
-    public class SeriesItme : option_base
+    public class SeriesItem : option_base
     {
-        public SeriesItme(ChartType _type)
+        public SeriesItem(ChartType _type)
         {
             name = "";
             stack = "";
