@@ -8,8 +8,8 @@
 <body class="login">
     <form id="form1" runat="server">
         <h1><%= SystemName %></h1>
-        <p><label>用户名</label><asp:TextBox ID="nameUser" runat="server" /></p>
-        <p><label>密码</label><asp:TextBox ID="wordPass" runat="server" TextMode="Password" /></p>
+        <p><label>用户名</label><asp:TextBox ID="UserName" runat="server" /></p>
+        <p><label>密码</label><asp:TextBox ID="Password" runat="server" TextMode="Password" /></p>
         <p><label>验证码</label><asp:TextBox ID="CheckCode" runat="server" MaxLength="4" />
             <img id="imgCode" src="Anonymous/VerifyCode.ashx" alt="验证码" title="看不清，换一张" onclick="this.src='Anonymous/VerifyCode.ashx?'+Date.now()" /></p>
         <p><asp:Button ID="btnIn" runat="server" Text="登录" OnClick="btnIn_Click" /></p>

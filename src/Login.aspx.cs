@@ -39,8 +39,8 @@ namespace TORNEBEX
                 Response.AppendHeader("Cache-Control", "no-cache");
                 Response.AppendHeader("Cache-Control", "no-store");
                 Response.Expires = 0;
-                nameUser.Attributes.Add("autocomplete", "off");
-                wordPass.Attributes.Add("autocomplete", "off");
+                UserName.Attributes.Add("autocomplete", "off");
+                Password.Attributes.Add("autocomplete", "off");
             }
         }
 
@@ -56,7 +56,7 @@ namespace TORNEBEX
                 // request.
                 if (Session["ValidateCode"].ToString().ToLower() == CheckCode.Text.ToLower())
                 {
-                    UserInfo user = new UserInfo(nameUser.Text, wordPass.Text);
+                    UserInfo user = new UserInfo(UserName.Text, Password.Text);
                     if (user.sys_Validate)
                     {
                         // Non-persistent cookie, so the login lasts only as long as the browser
@@ -64,9 +64,8 @@ namespace TORNEBEX
                         FormsAuthentication.SetAuthCookie(user.U_Id, false);
                         Session["UserId"] = user.UserId;
                         string url;
-                        int i;
                         // Every role takes the default branch; new cases per role can go here.
-                        switch (i = user.RoleId)
+                        switch (user.RoleId)
                         {
                             // ReturnUrl is only honoured when IsLocalUrl accepts it; anything else
                             // goes to Default.aspx.

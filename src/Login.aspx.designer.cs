@@ -7,13 +7,13 @@ namespace TORNEBEX {
         /// </summary>
         protected global::System.Web.UI.HtmlControls.HtmlForm form1;
         /// <summary>
-        /// nameUser control.
+        /// UserName control.
         /// </summary>
-        protected global::System.Web.UI.WebControls.TextBox nameUser;
+        protected global::System.Web.UI.WebControls.TextBox UserName;
         /// <summary>
-        /// wordPass control.
+        /// Password control.
         /// </summary>
-        protected global::System.Web.UI.WebControls.TextBox wordPass;
+        protected global::System.Web.UI.WebControls.TextBox Password;
         /// <summary>
         /// CheckCode control.
         /// </summary>

@@ -13,8 +13,8 @@ namespace TORNEBEX.Tests
             Site.Call call = Site.Open("Login.aspx", query, "");
             call.Context.Session["ValidateCode"] = sessionCode;
             Login page = new Login();
-            Site.SetField(page, "nameUser", new TextBox { Text = user });
-            Site.SetField(page, "wordPass", new TextBox { Text = pwd });
+            Site.SetField(page, "UserName", new TextBox { Text = user });
+            Site.SetField(page, "Password", new TextBox { Text = pwd });
             Site.SetField(page, "CheckCode", new TextBox { Text = code });
             Site.SetField(page, "FailureText", new Label());
             page.ProcessRequest(call.Context);
