@@ -27,11 +27,11 @@ namespace TORNEBEX.BLL
         /// </summary>
         /// <param name="source"></param>
         /// <param name="destination"></param>
-        /// <param name="flag">压缩质量</param>
+        /// <param name="quality">压缩质量</param>
         /// <param name="size">最大大小(K)</param>
         /// <returns></returns>
 
-        public static bool CompressImage(System.IO.Stream source, out System.IO.Stream destination, int flag = 90, int size = 300)
+        public static bool CompressImage(System.IO.Stream source, out System.IO.Stream destination, int quality = 90, int size = 300)
         {
 
             destination = new MemoryStream(); //初始化输出流
@@ -40,48 +40,48 @@ namespace TORNEBEX.BLL
 
             System.Drawing.Imaging.ImageFormat fmt = img.RawFormat;
 
-            var tagetHeight = img.Height;
+            var targetHeight = img.Height;
 
-            var tagetWidth = img.Width;
+            var targetWidth = img.Width;
 
             #region 原尺寸比较
 
             if (img.Width < img.Height)
             {
-                tagetHeight = img.Height > 2000 ? 2000 : img.Height;
-                tagetWidth = img.Height > 2000 ? img.Width * 2000 / img.Height : img.Width;
+                targetHeight = img.Height > 2000 ? 2000 : img.Height;
+                targetWidth = img.Height > 2000 ? img.Width * 2000 / img.Height : img.Width;
             }
             else
             {
-                tagetWidth = img.Width > 2000 ? 2000 : img.Width;
-                tagetHeight = img.Width > 2000 ? img.Height * 2000 / img.Width : img.Height;
+                targetWidth = img.Width > 2000 ? 2000 : img.Width;
+                targetHeight = img.Width > 2000 ? img.Height * 2000 / img.Width : img.Height;
             }
             #endregion
 
 
             var resizeWidth = 0;
             var resizeHeight = 0;
-            System.Drawing.Size size1 = new System.Drawing.Size(img.Width, img.Height);
-            if (size1.Width > tagetHeight || size1.Width > tagetWidth)
+            System.Drawing.Size sourceSize = new System.Drawing.Size(img.Width, img.Height);
+            if (sourceSize.Width > targetHeight || sourceSize.Width > targetWidth)
             {
-                if (size1.Width * tagetHeight > size1.Width * tagetWidth)
+                if (sourceSize.Width * targetHeight > sourceSize.Width * targetWidth)
                 {
-                    resizeWidth = tagetWidth;
-                    resizeHeight = (tagetWidth * size1.Height) / size1.Width;
+                    resizeWidth = targetWidth;
+                    resizeHeight = (targetWidth * sourceSize.Height) / sourceSize.Width;
                 }
                 else
                 {
-                    resizeHeight = tagetHeight;
-                    resizeWidth = (size1.Width * tagetHeight) / size1.Height;
+                    resizeHeight = targetHeight;
+                    resizeWidth = (sourceSize.Width * targetHeight) / sourceSize.Height;
                 }
             }
             else
             {
-                resizeWidth = size1.Width;
-                resizeHeight = size1.Height;
+                resizeWidth = sourceSize.Width;
+                resizeHeight = sourceSize.Height;
             }
 
-            Bitmap outBitmap = new Bitmap(tagetWidth, tagetHeight);
+            Bitmap outBitmap = new Bitmap(targetWidth, targetHeight);
 
             Graphics graphics = Graphics.FromImage(outBitmap);
             graphics.Clear(System.Drawing.Color.WhiteSmoke);
@@ -89,12 +89,12 @@ namespace TORNEBEX.BLL
             graphics.CompositingQuality = CompositingQuality.HighQuality;//高质量
             graphics.SmoothingMode = SmoothingMode.HighQuality;
             graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;//高精度
-            graphics.DrawImage(img, new Rectangle((tagetWidth - resizeWidth) / 2, (tagetHeight - resizeHeight) / 2, resizeWidth, resizeHeight), 0, 0, img.Width, img.Height, GraphicsUnit.Pixel);
+            graphics.DrawImage(img, new Rectangle((targetWidth - resizeWidth) / 2, (targetHeight - resizeHeight) / 2, resizeWidth, resizeHeight), 0, 0, img.Width, img.Height, GraphicsUnit.Pixel);
             graphics.Dispose();
 
             EncoderParameters ep = new EncoderParameters();
             long[] qy = new long[1];
-            qy[0] = flag;//设置压缩的比例
+            qy[0] = quality;//设置压缩的比例
             EncoderParameter eParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, qy);
             ep.Param[0] = eParam;
             try
@@ -115,8 +115,8 @@ namespace TORNEBEX.BLL
                     outBitmap.Save(destination, jpegICIinfo, ep);
                     if (destination.Length > 1024 * size) //大于size K
                     {
-                        flag -= 10;
-                        return flag >= 0 && CompressImage(source, out destination, flag, size);
+                        quality -= 10;
+                        return quality >= 0 && CompressImage(source, out destination, quality, size);
                     }
                     destination.Position = 0;
                 }

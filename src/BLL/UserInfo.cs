@@ -229,13 +229,13 @@ namespace TORNEBEX.BLL
                     new MySqlParameter("user",user)
                 };
             string roleFunc = sqlHelper.GetOneVal(strSql, out strSql, myPara);
-            string Pid = "Button,Function";
-            Pid = "'" + Pid.Replace(",", "','") + "'";
+            string funTypes = "Button,Function";
+            funTypes = "'" + funTypes.Replace(",", "','") + "'";
             myPara = new MySqlParameter[]{
                     new MySqlParameter("id",funcId),
                     new MySqlParameter("auth",roleFunc)
                };
-            strSql = string.Format("select ifnull(sum(RightNum),0) from sys_Function where pId=@id And Enable=1 And FunType in ({0}) And FIND_IN_SET(FunId, @auth)", Pid);
+            strSql = string.Format("select ifnull(sum(RightNum),0) from sys_Function where pId=@id And Enable=1 And FunType in ({0}) And FIND_IN_SET(FunId, @auth)", funTypes);
             return int.Parse(sqlHelper.GetOneVal(strSql, myPara));
         }
         public DataRow get_user_Main(int Id)

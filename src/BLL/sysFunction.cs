@@ -95,7 +95,7 @@ namespace TORNEBEX.BLL
         /// </summary>
         /// <param name="id"></param>
         /// <returns></returns>
-        public DataTable getThisFloat(string Id)
+        public DataTable getChildFunctions(string Id)
         {
             string strSQL = "Select * From sys_Function Where pId=@pId Order By OrderSame ";
             var parameters = new MySqlParameter[] { new MySqlParameter("pId", Id) };
@@ -300,15 +300,15 @@ namespace TORNEBEX.BLL
         /// 获得Easyui所需的Toolbar对象
         /// </summary>
         /// <param name="FuncId">父功能编号</param>
-        /// <param name="UserName">用户编号</param>
+        /// <param name="user">用户编号</param>
         /// <returns></returns>
-        public string getToolbarString(string FuncId, string UserName)
+        public string getToolbarString(string FuncId, string user)
         {
             try
             {
                 StringBuilder sb = new StringBuilder();
 
-                DataTable RoleFuncTool = GetSplitRoleFunc(UserName, "Button", enumClientType.ALL);
+                DataTable RoleFuncTool = GetSplitRoleFunc(user, "Button", enumClientType.ALL);
                 DataView view = new DataView(RoleFuncTool);
                 view.RowFilter = string.Format("pId='{0}' And FunType='Button'", FuncId);
                 view.Sort = "OrderSame";
@@ -399,24 +399,24 @@ namespace TORNEBEX.BLL
         /// <summary>
         /// 获取树形功能描述结构JSON格式字符串
         /// </summary>
-        /// <param name="tabel">功能表</param>
+        /// <param name="table">功能表</param>
         /// <param name="idCol">功能ID字段</param>
         /// <param name="txtCol">功能文本字段</param>
         /// <param name="rela">父级字段</param>
         /// <param name="pId">父级ID</param>
         /// <param name="type">父级类型:1表示href连接到表格编辑器OperatingFun.aspx2表示检查级联显示菜单功能树。ShowSysFuntion.aspx</param>
         /// <returns></returns>
-        public StringBuilder GetTreeJsonByTable(DataTable tabel, string idCol, string txtCol, string rela, Object pId, string type)
+        public StringBuilder GetTreeJsonByTable(DataTable table, string idCol, string txtCol, string rela, Object pId, string type)
         {
 
             result.Append(sb.ToString());
             sb.Clear();
 
-            if (tabel.Rows.Count > 0)
+            if (table.Rows.Count > 0)
             {
                 sb.Append("[");
                 string str = string.Format("{0}='{1}'", rela, pId);
-                DataRow[] rows = tabel.Select(str);
+                DataRow[] rows = table.Select(str);
                 if (rows.Length > 0)
                 {
                     string ns = "";
@@ -433,10 +433,10 @@ namespace TORNEBEX.BLL
                         }
 
                         sb.Append("{\"Funid\":\"" + r[idCol]?.ToString() + "\",\"text\":\"" + r[txtCol]?.ToString() + "\",\"state\":\"closed\",\"attributes\": {\"url\":\"" + ns + "\"}");
-                        if (tabel.Select(string.Format("{0}='{1}'", rela, r[idCol])).Length > 0)
+                        if (table.Select(string.Format("{0}='{1}'", rela, r[idCol])).Length > 0)
                         {
                             sb.Append(",\"children\":");
-                            GetTreeJsonByTable(tabel, idCol, txtCol, rela, r[idCol], type);
+                            GetTreeJsonByTable(table, idCol, txtCol, rela, r[idCol], type);
                             result.Append(sb.ToString());
                             sb.Clear();
 

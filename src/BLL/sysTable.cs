@@ -851,8 +851,8 @@ namespace TORNEBEX.BLL
                 strInfo = "";
                 string strSql;
                 sysFunction f = new sysFunction();
-                Dictionary<string, string> b = f.getGridOptions(funcid);
-                string tb = b["funtable"];
+                Dictionary<string, string> gridOptions = f.getGridOptions(funcid);
+                string tb = gridOptions["funtable"];
                 if (!ValidateTableName(tb))
                 {
                     strInfo = "数据表不存在！";
@@ -881,8 +881,8 @@ namespace TORNEBEX.BLL
             {
                 bool result = false;
                 sysFunction f = new sysFunction();
-                Dictionary<string, string> b = f.getGridOptions(funcid);
-                string tb = b["funtable"];
+                Dictionary<string, string> gridOptions = f.getGridOptions(funcid);
+                string tb = gridOptions["funtable"];
                 if (!ValidateTableName(tb))
                     return "数据提交失败";
 

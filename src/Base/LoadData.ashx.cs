@@ -46,8 +46,8 @@ namespace TORNEBEX.Base
                     int nr = sysUser.getFunctionRight(context.Request["funcid"]);
                 if ((context.Request["edittype"] == "append" && (nr & 1) == 1) || (context.Request["edittype"] == "update" && (nr & 4) == 4))
                 {
-                    Dictionary<string, string> dr = sysFun.getGridOptions(context.Request["funcid"]);
-                    res = jsonEditForm(context.Request["edittype"], dr["funtable"], context.Request["id"]);
+                    Dictionary<string, string> gridOptions = sysFun.getGridOptions(context.Request["funcid"]);
+                    res = jsonEditForm(context.Request["edittype"], gridOptions["funtable"], context.Request["id"]);
                 }
                 break;
                 case "data":
@@ -92,23 +92,23 @@ namespace TORNEBEX.Base
             sysTable dbTable = new sysTable();
             sysFunction sysFun = new sysFunction();
 
-            Dictionary<string, string> test = sysFun.getGridOptions(FuncId);
+            Dictionary<string, string> gridOptions = sysFun.getGridOptions(FuncId);
             int TotalNum;
             DataTable dt;
             string strTable = sysFun.getFunTable(FuncId);
-            switch (test["gridtype"])
+            switch (gridOptions["gridtype"])
             {
                 case "10"://10 无层级 tree
                     dt = dbTable.PageData(strTable, "", order, int.Parse(pageNumber), int.Parse(pageSize), out TotalNum);
                     break;
                 case "20"://20 单位本身为树形结构 treetable
-                    dt = dbTable.PageData(strTable, "", order, test["titlecols"], int.Parse(pageNumber), int.Parse(pageSize), out TotalNum);
+                    dt = dbTable.PageData(strTable, "", order, gridOptions["titlecols"], int.Parse(pageNumber), int.Parse(pageSize), out TotalNum);
                     break;
                 case "30":
                     MySqlParameter[] myPara = new MySqlParameter[]{
                         new MySqlParameter("pid",int.Parse(pid))
                     };
-                    dt = dbTable.PageData(strTable, string.Format("{0}=@pid", dbTable.getParentField(strTable)), order, test["titlecols"], int.Parse(pageNumber), int.Parse(pageSize), out TotalNum, myPara);
+                    dt = dbTable.PageData(strTable, string.Format("{0}=@pid", dbTable.getParentField(strTable)), order, gridOptions["titlecols"], int.Parse(pageNumber), int.Parse(pageSize), out TotalNum, myPara);
                     break;
                 default://10 无层级 tree
                     if (pid == "")
@@ -131,31 +131,31 @@ namespace TORNEBEX.Base
         }
         private string jsonTree(string CodeId, bool none = false)
         {
-            sysTable dt = new sysTable();
-            return dt.jsonCode(CodeId, none);
+            sysTable sysT = new sysTable();
+            return sysT.jsonCode(CodeId, none);
         }
         private string jsonTree(string CodeId, string Code)
         {
-            sysTable dt = new sysTable();
-            return dt.jsonCode(CodeId, Code, false);
+            sysTable sysT = new sysTable();
+            return sysT.jsonCode(CodeId, Code, false);
         }
 
         #region combridgeEasyUI
-        private string jsonPageOption(string FuncId, string strUserNanme)
+        private string jsonPageOption(string FuncId, string strUserName)
         {
             sysFunction sysFun = new sysFunction();
             sysTable sysTable = new sysTable();
             UserInfo sysUser = new UserInfo();
             //Toolbar
-            string strToolbar = sysFun.getToolbarString(FuncId, strUserNanme);
+            string strToolbar = sysFun.getToolbarString(FuncId, strUserName);
 
             //主要用于datagrid
-            Dictionary<string, string> test = sysFun.getGridOptions(FuncId);
+            Dictionary<string, string> gridOptions = sysFun.getGridOptions(FuncId);
             string strTable = sysFun.getFunTable(FuncId);
             string s_funcRight = sysUser.getFunctionRight(FuncId).ToString();
-            string strColumns = sysTable.JsonDataGridColumns(strTable, test["titlecols"]);
+            string strColumns = sysTable.JsonDataGridColumns(strTable, gridOptions["titlecols"]);
 
-            string jsonResult = @"{'toolbar':" + strToolbar + @",'columns':" + strColumns + @",'gridtype':" + test["gridtype"] + ",'rightNum':" + s_funcRight + @"}";
+            string jsonResult = @"{'toolbar':" + strToolbar + @",'columns':" + strColumns + @",'gridtype':" + gridOptions["gridtype"] + ",'rightNum':" + s_funcRight + @"}";
             return jsonResult;
         }
 
@@ -166,11 +166,11 @@ namespace TORNEBEX.Base
             string strToolbar = sysFun.getToolbarString(FuncId, strUserName);
 
             //主要用于datagrid
-            Dictionary<string, string> test = sysFun.getGridOptions(FuncId);
+            Dictionary<string, string> gridOptions = sysFun.getGridOptions(FuncId);
             sysTable sysTable = new sysTable();
             string strColumns = sysTable.JsonQueryDataGridColumns(FuncId);
 
-            string jsonResult = @"{'toolbar':" + strToolbar + @",'columns':" + strColumns + @",'gridtype':" + test["gridtype"] + @"}";
+            string jsonResult = @"{'toolbar':" + strToolbar + @",'columns':" + strColumns + @",'gridtype':" + gridOptions["gridtype"] + @"}";
             return jsonResult;
         }
         #endregion

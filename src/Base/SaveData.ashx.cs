@@ -120,8 +120,8 @@ namespace TORNEBEX.Base
             try
             {
                 UserInfo sysU = new UserInfo();
-                bool nCount = sysU.Save_inipwd(int.Parse(context.Request["id"]), "123456");
-                strReturn = @"{""succeed"":" + nCount.ToString().ToLower() + @",""info"":""密码初始化为：123456" + @"""}";
+                bool saved = sysU.Save_inipwd(int.Parse(context.Request["id"]), "123456");
+                strReturn = @"{""succeed"":" + saved.ToString().ToLower() + @",""info"":""密码初始化为：123456" + @"""}";
                 return strReturn;
             }
             catch
@@ -144,8 +144,8 @@ namespace TORNEBEX.Base
                         UserInfo sysU = new UserInfo(context.Session["UserId"].ToString(), context.Request.Form["oldpwd"]);
                         if (sysU.sys_Validate)//口令是否正确检验
                         {
-                            bool nCount = sysU.Save_inipwd(context.User.Identity.Name, context.Request.Form["pwd"]);
-                            strReturn = @"{""success"":" + nCount.ToString().ToLower() + @",""info"":""成功！" + @"""}";
+                            bool saved = sysU.Save_inipwd(context.User.Identity.Name, context.Request.Form["pwd"]);
+                            strReturn = @"{""success"":" + saved.ToString().ToLower() + @",""info"":""成功！" + @"""}";
                         }
                         else
                             strReturn = "{\"success\":false,\"info\":\"失败，请检查原密码、验证码是否正确！\"}";
@@ -174,20 +174,20 @@ namespace TORNEBEX.Base
             {
                 sysTable sysT = new sysTable();
 
-                Dictionary<string, string> dt = new Dictionary<string, string>();
+                Dictionary<string, string> formData = new Dictionary<string, string>();
                 for (int i = 0; i < context.Request.Form.Count; i++)
                 {
-                    dt.Add(context.Request.Form.AllKeys[i], context.Request.Form[i]);
+                    formData.Add(context.Request.Form.AllKeys[i], context.Request.Form[i]);
                 }
 
                 sysFunction sysFun = new sysFunction();
-                Dictionary<string, string> test = sysFun.getGridOptions(m_PagePara_Get["funcid"]);
+                Dictionary<string, string> gridOptions = sysFun.getGridOptions(m_PagePara_Get["funcid"]);
                 string strEditType = m_PagePara_Get["edittype"];
-                bool isMainTable= sysT.IsMainTable(test["funtable"]);
+                bool isMainTable= sysT.IsMainTable(gridOptions["funtable"]);
                 if (isMainTable || strEditType == "update")//如果是主表录入或是修改操作
-                    return sysT.SaveFormData(m_PagePara_Get["edittype"],m_PagePara_Get["funcid"], isMainTable,int.Parse(m_PagePara_Get["id"]),dt);
+                    return sysT.SaveFormData(m_PagePara_Get["edittype"],m_PagePara_Get["funcid"], isMainTable,int.Parse(m_PagePara_Get["id"]),formData);
                 else
-                    return sysT.SaveFormData(m_PagePara_Get["edittype"], m_PagePara_Get["funcid"], isMainTable, int.Parse(m_PagePara_Get["pid"]), dt);
+                    return sysT.SaveFormData(m_PagePara_Get["edittype"], m_PagePara_Get["funcid"], isMainTable, int.Parse(m_PagePara_Get["pid"]), formData);
                 
             }
             catch

@@ -93,16 +93,16 @@ namespace TORNEBEX.Common
                 {
                     // Columns and their types come only from the first element; later rows with
                     // extra keys throw, and the catch turns that into null.
-                    Dictionary<string, object> dictionary1 = arrayList[0] as Dictionary<string, object>;
-                    if (dictionary1.Keys.Count() <= 0)
+                    Dictionary<string, object> firstRow = arrayList[0] as Dictionary<string, object>;
+                    if (firstRow.Keys.Count() <= 0)
                     {
                         return dataTable;
                     }
-                    foreach (string key in dictionary1.Keys)
+                    foreach (string key in firstRow.Keys)
                     {
                         // A null value in the first row throws when GetType is called, so the
                         // whole call returns null.
-                        dataTable.Columns.Add(key, dictionary1[key].GetType());
+                        dataTable.Columns.Add(key, firstRow[key].GetType());
                     }
                     foreach (Dictionary<string, object> dictionary in arrayList)
                     {

@@ -133,11 +133,11 @@ namespace TORNEBEX.Common
         /// <summary>
         /// 删除文件
         /// </summary>
-        /// <param name="filePahe"></param>
+        /// <param name="filePath"></param>
         /// <returns></returns>
-        public bool removeFile(string filePahe)
+        public bool removeFile(string filePath)
         {
-            string webPath = HttpContext.Current.Server.MapPath(filePahe);
+            string webPath = HttpContext.Current.Server.MapPath(filePath);
 
             if (File.Exists(webPath))
                 File.Delete(webPath);
