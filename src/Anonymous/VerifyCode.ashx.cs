@@ -121,7 +121,7 @@ namespace TORNEBEX.Anonymous
                 return null;
 
 
-            Bitmap image = new Bitmap((int)checkCode.Length * 32, 36);
+            Bitmap image = new Bitmap(checkCode.Length * 32, 36);
             Graphics g = Graphics.FromImage(image);
 
             try

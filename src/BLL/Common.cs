@@ -79,8 +79,7 @@ namespace TORNEBEX.BLL
                 string y = "";
                 string m = "01";
                 string d = "01";
-                string fdate = "";
-                fdate = t.Replace(".", "-").Replace("/", "-");
+                string fdate = t.Replace(".", "-").Replace("/", "-");
                 fdate = fdate.Replace("年", "-").Replace("月", "-").Replace("日", "");
 
                 string[] ss = fdate.Split('-');

@@ -49,7 +49,6 @@ namespace TORNEBEX.BLL
                 if (dt.Rows.Count > 0)
                 {
                     DataRow dr = dt.Rows[0];
-                    string str = Common.PasswordFromString(pwd);
                     mValidate = dt.Rows[0]["pwd"].ToString() == Common.PasswordFromString(pwd);
                     if (mValidate)
                     {

@@ -139,7 +139,7 @@ namespace TORNEBEX.BLL
         public DataTable GetSplitRoleFunc(string user, string FunType, enumClientType clientType)
         {
             string strSql = @"select RoleFunc from user_Role r inner join user_Main m on r.Id=m.RoleId where m.id=@user";
-            var parameters = new MySql.Data.MySqlClient.MySqlParameter[]{new MySql.Data.MySqlClient.MySqlParameter("user",int.Parse(user))};
+            var parameters = new MySqlParameter[]{new MySqlParameter("user",int.Parse(user))};
             string FunItems = sqlHelper.GetOneVal(strSql,out strSql, parameters);
             var queryParameters = new List<MySqlParameter>();
 
@@ -277,11 +277,7 @@ namespace TORNEBEX.BLL
         public string get_DefaultPage_Title()
         {
             string strSql = "select OptionValue from sys_Options where OptionName='DefaultPage_Title'";
-            string strVal = sqlHelper.GetOneVal(strSql);
-            if (strVal == "")
-                return "";
-            else
-                return strVal;
+            return sqlHelper.GetOneVal(strSql);
         }
 
         /// <summary>
@@ -292,7 +288,7 @@ namespace TORNEBEX.BLL
         public string getFunTable(string strFunId)
         {
             string strSql = "SELECT FunTable FROM sys_Function WHERE FunId=@FunId";
-            var parameters = new MySql.Data.MySqlClient.MySqlParameter[] { new MySql.Data.MySqlClient.MySqlParameter("FunId", strFunId) };
+            var parameters = new MySqlParameter[] { new MySqlParameter("FunId", strFunId) };
             return sqlHelper.GetOneVal(strSql, parameters);
         }
 
@@ -341,10 +337,6 @@ namespace TORNEBEX.BLL
             {
                 return "";
             }
-            finally
-            {
-
-            }
         }
 
         /// <summary>
@@ -381,7 +373,7 @@ namespace TORNEBEX.BLL
             try
             {
                 string strSQL = "Select * From sys_Function Where FunId=@id";
-                var parameters = new MySql.Data.MySqlClient.MySqlParameter[] { new MySql.Data.MySqlClient.MySqlParameter("id", FunId) };
+                var parameters = new MySqlParameter[] { new MySqlParameter("id", FunId) };
                 DataTable dt = sqlHelper.GetDataTable(strSQL, parameters);
                 Dictionary<string, string> dic = new Dictionary<string, string>();
                 dic.Add("funname", dt.Rows[0]["FunName"].ToString());
@@ -469,20 +461,19 @@ namespace TORNEBEX.BLL
         /// <returns></returns>
         public bool Add(string pid, string FunName, string Icon, string URL, string OrderSame, string Enable)
         {
-            sysFunction _sysFunction = new sysFunction();
             StringBuilder strSql = new StringBuilder();
             strSql.Append("insert into sys_Function ( ");
             strSql.Append("Funid, pid,FunName,Icon,URL,OrderSame,Enable)");
             strSql.Append(" values (");
             strSql.Append("@Funid,@pid,@FunName,@Icon,@URL,@OrderSame,@Enable )");
-            var parameters = new MySql.Data.MySqlClient.MySqlParameter[]{
-                 new MySql.Data.MySqlClient.MySqlParameter("@Funid",_sysFunction.getSysFunctionNewId(pid)),
-                 new MySql.Data.MySqlClient.MySqlParameter("@pid", pid),
-                 new MySql.Data.MySqlClient.MySqlParameter("@FunName", FunName),
-                 new MySql.Data.MySqlClient.MySqlParameter("@Icon", Icon),
-                 new MySql.Data.MySqlClient.MySqlParameter("@URL", URL),
-                 new MySql.Data.MySqlClient.MySqlParameter("@OrderSame",OrderSame),
-                 new MySql.Data.MySqlClient.MySqlParameter("@Enable",Enable)};
+            var parameters = new MySqlParameter[]{
+                 new MySqlParameter("@Funid",getSysFunctionNewId(pid)),
+                 new MySqlParameter("@pid", pid),
+                 new MySqlParameter("@FunName", FunName),
+                 new MySqlParameter("@Icon", Icon),
+                 new MySqlParameter("@URL", URL),
+                 new MySqlParameter("@OrderSame",OrderSame),
+                 new MySqlParameter("@Enable",Enable)};
             return sqlHelper.ExecNonQuery(strSql.ToString(), parameters);
         }
         /// <summary>
@@ -495,8 +486,8 @@ namespace TORNEBEX.BLL
             StringBuilder strSql = new StringBuilder();
             strSql.Append("Delete from sys_Function ");
             strSql.Append(" where Funid=(@id)");
-            var parameters = new MySql.Data.MySqlClient.MySqlParameter[]{
-               new MySql.Data.MySqlClient.MySqlParameter("@id",id)
+            var parameters = new MySqlParameter[]{
+               new MySqlParameter("@id",id)
             };
             string outSql;
             return sqlHelper.ExecNonQuery(strSql.ToString(), out outSql, parameters);

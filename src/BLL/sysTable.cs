@@ -70,7 +70,6 @@ namespace TORNEBEX.BLL
         {
             if (!ValidateTableName(tbName) || tbName == "")
                 return null;
-            DataTable d = new DataTable();
             string sql = @"insert into user_Item select user_main.Id parentId,sys_Item.CollectId,sys_Item.FieldName,sys_Item.OrderSame,sys_Item.DataGridVisible from user_Main left join sys_Item on 1=1 where cast(user_Main.Id as varchar)+'.'+CollectId+'.'+FieldName not in (select cast(user_Main.Id as varchar)+'.'+CollectId+'.'+FieldName from user_Main inner join user_Item on user_Main.Id=user_Item.parentId)";
             sqlHelper.ExecNonQuery(sql);
             sql = @"SELECT distinct * FROM View_User_Item WHERE u_id=@uid And CollectId=@tbid And Enabled=1 ORDER BY OrderSame";
@@ -78,10 +77,8 @@ namespace TORNEBEX.BLL
         }
         public DataTable QueryGridColumns(string FuncId)
         {
-            DataTable dt = new DataTable();
             string strSQL = "select sys_Item.* from sys_Item inner join sys_Function on sys_Item.CollectId=sys_Function.FunTable where FunId=@id Order by sys_Item.OrderSame";
-            dt = sqlHelper.GetDataTable(strSQL, new MySqlParameter("id", FuncId));
-            return dt;
+            return sqlHelper.GetDataTable(strSQL, new MySqlParameter("id", FuncId));
         }
         /// <summary>
         /// 返回表的列信息
@@ -127,7 +124,7 @@ namespace TORNEBEX.BLL
             else
             {
                 strSQL = string.Format("SELECT Ifnull(Max(OrderId),0)+1 FROM {0} WHERE parentId=@pid", tbName);
-                dt.Rows[0]["parentId"] = (int)pid;
+                dt.Rows[0]["parentId"] = pid;
                 string errInfo;
                 dt.Rows[0]["OrderId"] = int.Parse(sqlHelper.GetOneVal(strSQL, out errInfo, new MySqlParameter("pid", pid)));
             }
@@ -163,9 +160,6 @@ namespace TORNEBEX.BLL
             DataGridColumns c;
             StringBuilder sb = new StringBuilder();
             DataTable dt;
-            string tableColumnKey;
-            string strWidthKey = tbName.ToLower();
-            tableColumnKey = strWidthKey;
             sb.Append(@"[[{field:'id',title:'id',hidden:true}");
             dt = TableColumns(int.Parse(uid), tbName, strCols);
             if (strCols.Length > 0)
@@ -283,7 +277,6 @@ namespace TORNEBEX.BLL
                 sb.Append(" Order By a.OrderId");
             else
                 sb.Append(string.Format(" Where {0} Order By a.OrderId", strWhere));
-            string sql = sb.ToString();
             return sqlHelper.GetDataTable(sb.ToString());
         }
         /// <summary>
@@ -434,7 +427,7 @@ namespace TORNEBEX.BLL
                 //构建查询语句
                 strSql = string.Format("Select {0} From {1} {2} {3}", sbSelect.ToString(), sbFrom.ToString(), strWhere, strOrder);
             }
-            DataTable dt = sqlHelper.GetDataTable(strSql.ToString(), paras);
+            DataTable dt = sqlHelper.GetDataTable(strSql, paras);
             if (dt.Rows.Count > 0)
             {
                 //查询记录总数
@@ -448,7 +441,7 @@ namespace TORNEBEX.BLL
                 {
                     paraTemp[i] = new MySqlParameter(paras[i].ParameterName, paras[i].Value);
                 }
-                total = int.Parse(sqlHelper.GetOneVal(strSql.ToString(), paraTemp));
+                total = int.Parse(sqlHelper.GetOneVal(strSql, paraTemp));
             }
             return dt;
         }
@@ -557,7 +550,7 @@ namespace TORNEBEX.BLL
             //构建查询语句
             strSql = string.Format("Select Top {0} {1} From {2} {3} {4}", pageSize.ToString(), sbSelect.ToString(), sbFrom.ToString(), strWhere, strOrder);
 
-            DataTable dt = sqlHelper.GetDataTable(strSql.ToString(), paras);
+            DataTable dt = sqlHelper.GetDataTable(strSql, paras);
             if (dt.Rows.Count > 0)
             {
                 //查询记录总数
@@ -571,15 +564,14 @@ namespace TORNEBEX.BLL
                 {
                     paraTemp[i] = new MySqlParameter(paras[i].ParameterName, paras[i].Value);
                 }
-                total = int.Parse(sqlHelper.GetOneVal(strSql.ToString(), paraTemp));
+                total = int.Parse(sqlHelper.GetOneVal(strSql, paraTemp));
             }
             return dt;
         }
 
         public DataTable QueryData_Pro(string proName, params MySqlParameter[] paras)
         {
-            DataTable dt = sqlHelper.GetDataTable(proName, true, paras);
-            return dt;
+            return sqlHelper.GetDataTable(proName, true, paras);
         }
 
         public DataTable QueryData_EnergyItem_Hour(string buildId, string timeHour)
@@ -658,7 +650,7 @@ namespace TORNEBEX.BLL
             {
                 foreach (DataColumn c in edit.Columns)
                 {
-                    fieldName = c.ColumnName.ToString().ToUpper();
+                    fieldName = c.ColumnName.ToUpper();
                     if (edit.Rows[0][c].ToString() != "" && dictColumns.ContainsKey(fieldName))
                     {
                         fieldType = dictColumns[fieldName];
@@ -777,8 +769,7 @@ namespace TORNEBEX.BLL
                     r["select"] = 0;
             }
             DataRow[] rows = t.Select("IsNull(pCode,'')=''", "OrderSame");
-            string json = getJson(rows);
-            return json;
+            return getJson(rows);
         }
         private string getJson(DataRow[] rows)
         {
@@ -895,10 +886,7 @@ namespace TORNEBEX.BLL
                 DataTable edit;
                 if (editType.ToLower() == "append")
                 {
-                    if (MainTable)
-                        edit = TableNewRow(tb, true, id);
-                    else
-                        edit = TableNewRow(tb, false, id);
+                    edit = TableNewRow(tb, MainTable, id);
                     if (tb.ToLower() == "user_main")
                     {
                         int count = int.Parse(sqlHelper.GetOneVal("select count(*) from user_main where UserId=@id", new MySqlParameter("id", dictionary["UserId"])));
@@ -920,12 +908,8 @@ namespace TORNEBEX.BLL
                         r = dt.Rows.Find(c.ColumnName);
                         if (r == null)
                             continue;
-                        if (!(bool)r["Modify"])
-                        {
-                            if (editType.ToLower().Equals("append")) { }
-                            else
-                                continue;
-                        }
+                        if (!(bool)r["Modify"] && !editType.ToLower().Equals("append"))
+                            continue;
                         if (dictionary.ContainsKey(c.ColumnName))
                         {
                             if (dictionary[c.ColumnName].ToString() == "")
@@ -1059,8 +1043,7 @@ namespace TORNEBEX.BLL
         {
             string strSql = "select CollectType from sys_Collect where CollectId=@tb";
             string errInfo;
-            strTableName = sqlHelper.GetOneVal(strSql, out errInfo, new MySqlParameter("tb", strTableName));
-            return strTableName.Equals("table");
+            return sqlHelper.GetOneVal(strSql, out errInfo, new MySqlParameter("tb", strTableName)).Equals("table");
         }
         /// <summary>
         /// 返回父字段
@@ -1071,8 +1054,7 @@ namespace TORNEBEX.BLL
         {
             string strSql = "select parentField from sys_Collect where CollectId=@tb";
             string errInfo;
-            strTableName = sqlHelper.GetOneVal(strSql, out errInfo, new MySqlParameter("tb", strTableName));
-            return strTableName;
+            return sqlHelper.GetOneVal(strSql, out errInfo, new MySqlParameter("tb", strTableName));
         }
     }
 }

@@ -85,8 +85,7 @@ namespace TORNEBEX.BLL
                     new SqlParameter("FieldName",FieldName),
                     new SqlParameter("DataGridVisible",isVisible),
                };
-            int nCount = sqlHelper.execNonQuery(strSql, out strSql, myPara);
-            string s = nCount.ToString().ToLower();
+            sqlHelper.execNonQuery(strSql, out strSql, myPara);
         }
 
         public void SaveItemDisplay(string CollectId, string FieldName, int OrderSame)
@@ -100,8 +99,7 @@ namespace TORNEBEX.BLL
                     new SqlParameter("FieldName",FieldName),
                     new SqlParameter("OrderSame",OrderSame),
                };
-            int nCount = sqlHelper.execNonQuery(strSql, out strSql, myPara);
-            string s = nCount.ToString().ToLower();
+            sqlHelper.execNonQuery(strSql, out strSql, myPara);
         }
 
         public void SaveItemDisplay(string CollectId, string FieldName, int OrderSame, bool isVisible)
@@ -116,8 +114,7 @@ namespace TORNEBEX.BLL
                     new SqlParameter("OrderSame",OrderSame),
                     new SqlParameter("DataGridVisible",isVisible)
                };
-            int nCount = sqlHelper.execNonQuery(strSql, out strSql, myPara);
-            string s = nCount.ToString().ToLower();
+            sqlHelper.execNonQuery(strSql, out strSql, myPara);
         }
         #endregion
 

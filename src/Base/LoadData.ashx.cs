@@ -204,7 +204,7 @@ namespace TORNEBEX.Base
             UserInfo userinfo = new UserInfo();
             DataTable dt = userinfo.GetUserThemeList(user);
             string jsonResult = Converters.ToJson(dt);
-            return (jsonResult);
+            return jsonResult;
         }
 
 

@@ -26,8 +26,6 @@ namespace TORNEBEX.Base
                 m_PagePara_Get.Add(item.ToLower(), context.Request.QueryString[item]);
             }
 
-
-            string FunId = context.Request["funcid"];//从前端请求的功能
             if (m_PagePara_Get.ContainsKey("type"))
             {
                 switch (m_PagePara_Get["type"].ToLower())

@@ -13,22 +13,20 @@ namespace TORNEBEX.Base
 
         public void ProcessRequest(HttpContext context)
         {
-            sqlHelper h;
-            h = new sqlHelper(Glo.dbo_ConnectionString);
+            sqlHelper h = new sqlHelper(Glo.dbo_ConnectionString);
 
             context.Response.ContentType = "application/Json";
             uid = int.Parse(context.User.Identity.Name);
 
             HttpPostedFile _upfile;
-            string rStr = "";
+            string rStr;
             string filefullname, err;
-            string fid = context.Request.QueryString["id"].ToString(); //商品编号
+            string fid = context.Request.QueryString["id"]; //商品编号
             int id = int.Parse(fid);
 
             _upfile = context.Request.Files[0];
             if (saveImage(fid, _upfile, out filefullname, out err))
             {
-                rStr = "{success:true,filePhoto:\"" + filefullname  + "\"";
                 string sql = @"Update T_Expert_Main Set F_PhotoFile = @file Where Id=@id";
                 SqlParameter[] p1 = { new SqlParameter("id", id), new SqlParameter("file", filefullname) };
                 h.execNonQuery(sql, p1);

@@ -142,8 +142,7 @@ namespace TORNEBEX.Common
                 NullValueHandling = NullValueHandling.Include,
                 ContractResolver = new NullToEmptyStringResolver(),
             };
-            string json = JsonConvert.SerializeObject(dataTable, Newtonsoft.Json.Formatting.None, jsonSetting);
-            return json;
+            return JsonConvert.SerializeObject(dataTable, Newtonsoft.Json.Formatting.None, jsonSetting);
         }
 
         /// <summary>
@@ -153,8 +152,7 @@ namespace TORNEBEX.Common
         /// <returns></returns>
         public static DataTable JsonToDataTable(string json)
         {
-            DataTable table = JsonConvert.DeserializeObject<DataTable>(json);
-            return table;
+            return JsonConvert.DeserializeObject<DataTable>(json);
         }
 
         /// <summary>

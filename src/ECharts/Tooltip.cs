@@ -79,12 +79,7 @@ namespace TORNEBEX.ECharts
             }
 
             public AxisPointer()
-            {
-
-
-                // Only the last assignment takes effect, so the pointer type starts as shadow.
-                type = Type.line;
-                type = Type.shadow;
+            {                type = Type.shadow;
 
                 lineStyle = new Style();
                 // Each style starts hidden, so none of these values is written until its show flag

@@ -38,7 +38,7 @@ namespace TORNEBEX.SysLog
             {
                 int uid = int.Parse(context.User.Identity.Name);
                 // func is matched without case; unknown values return the default failure JSON.
-                switch (GetPara["func"].ToString().ToLower())
+                switch (GetPara["func"].ToLower())
                 {
                     case "loglist":
                         // The query parameter uid is the user being searched for, separate from
