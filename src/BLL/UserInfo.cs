@@ -16,7 +16,7 @@ namespace TORNEBEX.BLL
         {
             U_Id = User.Identity.Name;
         }
-        //用用Id获取
+        //用用户Id获取
         public UserInfo(int uid)
         {
             this.uid = uid;
@@ -31,7 +31,7 @@ namespace TORNEBEX.BLL
             UserName = dr["UserName"].ToString();
             RoleId= int.Parse(dr["RoleId"].ToString());
         }
-        //用用户期，口令获取
+        //用用户名、口令获取
         public UserInfo(string strUserId, string strPwd)
         {
             UserId = strUserId;

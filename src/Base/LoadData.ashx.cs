@@ -140,7 +140,7 @@ namespace TORNEBEX.Base
             return sysT.jsonCode(CodeId, Code, false);
         }
 
-        #region combridgeEasyUI
+        #region EasyUI
         private string jsonPageOption(string FuncId, string strUserName)
         {
             sysFunction sysFun = new sysFunction();

@@ -68,8 +68,8 @@ namespace TORNEBEX.Base
         {
             try
             {
-                sysUpdateDatabase sauDb = new sysUpdateDatabase();
-                sauDb.SaveItemDisplay(context.Request["collectid"], context.Request["fieldname"], context.Request["state"].Equals("show"));
+                sysUpdateDatabase sysUpdateDb = new sysUpdateDatabase();
+                sysUpdateDb.SaveItemDisplay(context.Request["collectid"], context.Request["fieldname"], context.Request["state"].Equals("show"));
                 return true;
             }
             catch
