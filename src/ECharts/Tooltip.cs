@@ -79,7 +79,8 @@ namespace TORNEBEX.ECharts
             }
 
             public AxisPointer()
-            {                type = Type.shadow;
+            {
+                type = Type.shadow;
 
                 lineStyle = new Style();
                 // Each style starts hidden, so none of these values is written until its show flag
